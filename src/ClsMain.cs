@@ -146,27 +146,23 @@ namespace WinReg
         [ComVisible(true)]
         public DataSet Authentication(String UserID, String Password, String ProductID,String Option)
         {
-            ClsProcess vClsAdoconn = new ClsProcess();
-            return vClsAdoconn.Authentication(UserID, Password, ProductID, Option);
+            return new ClsProcess().Authentication(UserID, Password, ProductID, Option);
         }
 
         [ComVisible(true)]
         public DataSet Authentication(String UserID, String Password, String ProductID)
         {
-            ClsProcess vClsAdoconn = new ClsProcess();
-            return vClsAdoconn.Authentication(UserID, Password, ProductID);
+            return new ClsProcess().Authentication(UserID, Password, ProductID);
         }
         [ComVisible(true)]
         public DataSet SendOTP(String OTP, String Token)
         {
-            ClsProcess vClsAdoconn = new ClsProcess();
-            return vClsAdoconn.SendOTP(OTP,Token);
+            return new ClsProcess().SendOTP(OTP,Token);
         }
         [ComVisible(true)]
         public DataSet GenerateKey(string MachineID, string LicenseNo, string Token)
         {
-            ClsProcess vClsAdoconn = new ClsProcess();
-            return vClsAdoconn.GenerateKey(MachineID, LicenseNo, Token);
+            return new ClsProcess().GenerateKey(MachineID, LicenseNo, Token);
         }
 
         #endregion
